@@ -1,0 +1,173 @@
+using System;
+using System.ComponentModel;
+using System.Timers;
+using System.Windows.Forms;
+using System.IO;
+using System.Web;
+using mValneLix.Core;
+
+namespace mValneLix.VLC 
+{
+    public class mGSVLC : IPlayerSupportPlugin, IDisposable
+    {
+        #region Variables
+
+        private const string _name = "VLC";
+
+        private TrackInfo _track = null;
+
+        private string vlcPreviousArtist = string.Empty;
+        private string vlcPreviousTitle = string.Empty;
+
+        private System.Timers.Timer _updateTimer = null;
+
+        #endregion
+
+        #region Events
+
+        public event EventHandler OnTrackChanged;
+
+        #endregion
+
+        #region Properties
+
+        public string Name
+        {
+            get { return _name; }
+        }
+
+        public TrackInfo Track
+        {
+            get { return _track; }
+            set { _track = value; }
+        }
+
+        #endregion
+
+        #region Constructors
+
+        public mGSVLC()
+        {
+            _updateTimer = new System.Timers.Timer();
+            Track = new TrackInfo();
+        }
+
+        #endregion
+
+        #region Functions
+
+        public void Init(Control syncObject)
+        {
+            // Init subscribes again on each call, so calling it twice raises two polls per tick.
+            _updateTimer.Elapsed += new ElapsedEventHandler(_updateTimer_Elapsed);
+            _updateTimer.Interval = 1000;
+            _updateTimer.Enabled = true;
+            _updateTimer.Start();
+            // Set after Start, so a tick firing before this line can run on a thread-pool thread
+            // instead of through syncObject.
+            _updateTimer.SynchronizingObject = syncObject as ISynchronizeInvoke;
+        }
+
+        public bool IsPlaying()
+        {
+            bool result = false;
+
+            string response = VLCWrapper.GetCurrentSongTitle().Trim();
+            // A reply of "-" alone counts as not playing, since it has no artist or title around
+            // the separator.
+            if (!string.IsNullOrEmpty(response) && response != "-")
+            {
+                result = true;
+            }
+
+            return result;
+        }
+
+        #endregion
+
+        #region Event Functions
+
+        /// <summary>
+        /// Каждую секунду опрашивает плейер об исполняемом треке
+        /// </summary>
+        void _updateTimer_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            string response = VLCWrapper.GetCurrentSongTitle();
+
+            if (!string.IsNullOrEmpty(response))
+            {
+                // Splitting on every '-' means an artist or title containing a hyphen is cut:
+                // "A-ha - Take On Me" gives artist "A" and title "ha".
+                string[] tempStr = response.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                // The file part is whatever follows the first '|'; text after a second '|' is
+                // dropped.
+                string[] tempParts = response.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+
+                // Replies without both separators are ignored, keeping the previous track and
+                // raising no event.
+                if (tempStr.Length < 2 || tempParts.Length < 2) return;
+
+                string tempArtist = tempStr[0].Trim();
+                string tempTitle = tempStr[1].Trim();
+                string tempFileName = tempParts[1].Trim();
+
+                tempFileName = HttpUtility.UrlDecode(tempFileName);
+                tempFileName = tempFileName.Replace("file:///", string.Empty);
+                tempFileName = tempFileName.Replace("/", "\\");
+                tempFileName = Path.GetFileName(tempFileName);
+
+                // Only an artist or title change raises the event; a new file with the same tags
+                // stays unreported.
+                if (tempArtist != vlcPreviousArtist || tempTitle != vlcPreviousTitle)
+                {
+                    // The same TrackInfo instance is reused and handed to handlers, so they see it
+                    // overwritten on the next change.
+                    Track.Clear();
+                    Track.Artist = tempArtist;
+                    Track.Title = tempTitle;
+                    Track.FileName = tempFileName;
+                    Track.Player = Name;
+
+                    vlcPreviousArtist = Track.Artist;
+                    vlcPreviousTitle = Track.Title;
+
+                    TrackChanged(Track);
+                }
+            }
+        }
+
+        protected virtual void TrackChanged(TrackInfo trackInfo)
+        {
+            if (OnTrackChanged != null) OnTrackChanged(this, trackInfo);
+        }
+
+        #endregion
+
+        #region IDisposable
+
+        private bool disposed = false;
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!disposed)
+            {
+                if (disposing)
+                {
+                    _updateTimer.Stop();
+                    _updateTimer.Enabled = false;
+                    _updateTimer.Dispose();
+                }
+
+                disposed = true;
+            }
+        }
+
+        #endregion
+    }
+}
