@@ -24,7 +24,7 @@ namespace mValneLix
 		private System.Windows.Forms.NotifyIcon _mTrayIcon;
 		private TrackInfo _mCurrentTrack = new TrackInfo();
 		private NotifyLyricsForm _mNotifyLyricsForm = new NotifyLyricsForm();
-		private NotifyNoLyricsForm _mNotifyNoLyricsForm = new NotifyNoLyricsForm();
+		private NotifyLyricsForm _mNotifyNoLyricsForm = new NotifyLyricsForm();
 		private System.ComponentModel.IContainer _mComponents = null;
 		private Dictionary<string, IPlayerSupportPlugin> _mPlayerList = null;
 		
@@ -110,7 +110,7 @@ namespace mValneLix
 						_mNotifyNoLyricsForm.Close();
 					
 					if (_mNotifyNoLyricsForm.IsDisposed)
-						_mNotifyNoLyricsForm = new NotifyNoLyricsForm();
+						_mNotifyNoLyricsForm = new NotifyLyricsForm();
 					
 					_mNotifyNoLyricsForm.CloseTimer.Interval = ConfigManager.BalloonShowTime;
 					_mNotifyNoLyricsForm.CloseTimer.Enabled = true;
@@ -123,7 +123,7 @@ namespace mValneLix
 						_mNotifyNoLyricsForm.Close();
 					
 					if (_mNotifyNoLyricsForm.IsDisposed)
-						_mNotifyNoLyricsForm = new NotifyNoLyricsForm();
+						_mNotifyNoLyricsForm = new NotifyLyricsForm();
 					
 					_mNotifyNoLyricsForm.CloseTimer.Interval = ConfigManager.BalloonShowTime;
 					_mNotifyNoLyricsForm.CloseTimer.Enabled = true;
