@@ -174,7 +174,7 @@ namespace mValneLix
 			this._mArtist.BackColor = System.Drawing.Color.Transparent;
 			this._mArtist.Cursor = System.Windows.Forms.Cursors.Hand;
 			this._mArtist.Font = new System.Drawing.Font("Microsoft Sans Serif", 14.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
-			this._mArtist.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(228)))), ((int)(((byte)(41)))), ((int)(((byte)(41)))));
+			this._mArtist.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(228)))), ((int)(((byte)(41)))), ((int)(((byte)(41)))));
 			this._mArtist.Location = new System.Drawing.Point(100, 6);
 			this._mArtist.Name = "_mArtist";
 			this._mArtist.Size = new System.Drawing.Size(0, 22);
@@ -215,7 +215,7 @@ namespace mValneLix
 			this._mFullLyrics.BackColor = System.Drawing.Color.Transparent;
 			this._mFullLyrics.Cursor = System.Windows.Forms.Cursors.Hand;
 			this._mFullLyrics.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
-			this._mFullLyrics.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(2)))), ((int)(((byte)(72)))), ((int)(((byte)(151)))));
+			this._mFullLyrics.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(2)))), ((int)(((byte)(72)))), ((int)(((byte)(151)))));
 			this._mFullLyrics.Location = new System.Drawing.Point(176, 75);
 			this._mFullLyrics.Name = "_mFullLyrics";
 			this._mFullLyrics.Size = new System.Drawing.Size(120, 18);

@@ -72,9 +72,9 @@ namespace mValneLix.VLC
         {
             bool result = false;
 
-            string response = VLCWrapper.GetCurrentSongTitle().Trim();
-            // A reply of "-" alone counts as not playing, since it has no artist or title around
-            // the separator.
+            string response = VLCWrapper.GetCurrentSongTitle().Split('|')[0].Trim();
+            // A page whose part before '|' is "-" alone counts as not playing, since it has no
+            // artist or title around the separator.
             if (!string.IsNullOrEmpty(response) && response != "-")
             {
                 result = true;
@@ -96,9 +96,9 @@ namespace mValneLix.VLC
 
             if (!string.IsNullOrEmpty(response))
             {
-                // Splitting on every '-' means an artist or title containing a hyphen is cut:
-                // "A-ha - Take On Me" gives artist "A" and title "ha".
-                string[] tempStr = response.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                // Artist and title are the two sides of " - " in the part before '|', so a hyphen
+                // inside a name stays: "A-ha - Take On Me" gives artist "A-ha".
+                string[] tempStr = response.Split('|')[0].Split(new string[] { " - " }, StringSplitOptions.RemoveEmptyEntries);
                 // The file part is whatever follows the first '|'; text after a second '|' is
                 // dropped.
                 string[] tempParts = response.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);

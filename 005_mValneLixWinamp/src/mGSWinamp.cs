@@ -61,10 +61,10 @@ namespace mValneLix.Winamp
             string title = WinampLib.GetCurrentSongTitle();
             if (!String.IsNullOrEmpty(title))
             {
-                // A title like "Artist - Song" splits into artist "Artist" and title "Song". A
-                // title with any other number of non-empty dash-separated parts, such as a
-                // hyphenated name, is ignored and the last track stays current.
-                string[] songDetails = title.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+                // A title like "Artist - Song" splits on " - " into artist "Artist" and title
+                // "Song", so a hyphenated name such as "A-ha" stays whole. A title with any other
+                // number of non-empty parts is ignored and the last track stays current.
+                string[] songDetails = title.Split(new string[] { " - " }, StringSplitOptions.RemoveEmptyEntries);
                 if (songDetails.Length == 2)
                 {
                     string artist = songDetails[0].Trim();
