@@ -242,7 +242,6 @@ namespace mValneLix
 			this._mArtistPhoto.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Center;
 			this._mArtistPhoto.Cursor = System.Windows.Forms.Cursors.Hand;
 			this._mArtistPhoto.ErrorImage = null;
-			this._mArtistPhoto.ImageLocation = "http://lyrics-player.example/music/whatsnew.php?a=getArtists&id=0";
 			this._mArtistPhoto.Location = new System.Drawing.Point(9, 8);
 			this._mArtistPhoto.Name = "_mArtistPhoto";
 			this._mArtistPhoto.Size = new System.Drawing.Size(85, 85);
