@@ -144,7 +144,7 @@ namespace mValneLix
 
                         if (httpWebResponse.StatusCode == HttpStatusCode.MovedPermanently || httpWebResponse.StatusCode == HttpStatusCode.Found)
                         {
-                            string originUrl = httpWebRequest.Headers["Origin"];
+                            string originUrl = httpWebRequest.RequestUri.Authority;
                             string locationUrl = httpWebResponse.Headers["Location"];
                             if (!locationUrl.StartsWith("http://"))
                                 currentUrl = string.Format("http://{0}{1}", originUrl, locationUrl);
@@ -176,7 +176,7 @@ namespace mValneLix
 
                             if (httpWebResponse.StatusCode == HttpStatusCode.MovedPermanently || httpWebResponse.StatusCode == HttpStatusCode.Found)
                             {
-                                string originUrl = httpWebRequest.Headers["Origin"];
+                                string originUrl = httpWebRequest.RequestUri.Authority;
                                 string locationUrl = httpWebResponse.Headers["Location"];
                                 if (!locationUrl.StartsWith("http://"))
                                     currentUrl = string.Format("http://{0}{1}", originUrl, locationUrl);
