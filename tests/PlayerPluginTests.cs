@@ -42,18 +42,26 @@ namespace mValneLix.Tests
         }
 
         /// <summary>
-        /// The plug-in reports the playing track once, with its file name, while the ticks go on.
+        /// While the player plays, the plug-in reports its track once, with its file name, as the ticks go on; once it stops, nothing plays.
         /// </summary>
-        private void AssertReportedOnce(int seconds, string fileName)
+        private void AssertReportedOnceWhilePlaying(int seconds, string fileName, Action stopPlaying)
         {
-            Assert.True(TestPaths.WaitFor(() => _reported.Count > 0, seconds), "no track reported");
-            TestPaths.WaitFor(() => false, 3);
-            TrackInfo track = Assert.Single(_reported);
-            Assert.Equal(Artist, track.Artist);
-            Assert.Equal(Title, track.Title);
-            Assert.Equal(fileName, track.FileName);
-            Assert.Equal(_plugin.Name, track.Player);
-            Assert.True(_plugin.IsPlaying());
+            try
+            {
+                Assert.True(TestPaths.WaitFor(() => _reported.Count > 0, seconds), "no track reported");
+                TestPaths.WaitFor(() => false, 3);
+                TrackInfo track = Assert.Single(_reported);
+                Assert.Equal(Artist, track.Artist);
+                Assert.Equal(Title, track.Title);
+                Assert.Equal(fileName, track.FileName);
+                Assert.Equal(_plugin.Name, track.Player);
+                Assert.True(_plugin.IsPlaying());
+            }
+            finally
+            {
+                stopPlaying();
+            }
+            Assert.False(_plugin.IsPlaying());
         }
 
         [Fact]
@@ -63,16 +71,8 @@ namespace mValneLix.Tests
             Assert.False(_plugin.IsPlaying());
 
             Process iTunes = TestPaths.StartStub("iTunes", Artist, Title, File);
-            try
-            {
-                // The monitor timer connects every ten seconds.
-                AssertReportedOnce(20, "A-ha - Take On Me.mp3");
-            }
-            finally
-            {
-                TestPaths.Stop(iTunes);
-            }
-            Assert.False(_plugin.IsPlaying());
+            // The monitor timer connects every ten seconds.
+            AssertReportedOnceWhilePlaying(20, "A-ha - Take On Me.mp3", () => TestPaths.Stop(iTunes));
         }
 
         [Fact]
@@ -93,15 +93,7 @@ namespace mValneLix.Tests
             }
 
             vlc = TestPaths.StartStub("vlc", Artist, Title, File);
-            try
-            {
-                AssertReportedOnce(10, "A-ha - Take On Me.mp3");
-            }
-            finally
-            {
-                TestPaths.Stop(vlc);
-            }
-            Assert.False(_plugin.IsPlaying());
+            AssertReportedOnceWhilePlaying(10, "A-ha - Take On Me.mp3", () => TestPaths.Stop(vlc));
         }
 
         [Fact]
@@ -112,15 +104,7 @@ namespace mValneLix.Tests
             Assert.False(_plugin.IsPlaying());
 
             System.IO.File.WriteAllLines(playing, new[] { Artist, Title, File });
-            try
-            {
-                AssertReportedOnce(10, File);
-            }
-            finally
-            {
-                System.IO.File.Delete(playing);
-            }
-            Assert.False(_plugin.IsPlaying());
+            AssertReportedOnceWhilePlaying(10, File, () => System.IO.File.Delete(playing));
         }
     }
 }
