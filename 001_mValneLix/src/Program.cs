@@ -20,7 +20,6 @@ namespace mValneLix
 			}
 
 			Application.EnableVisualStyles();
-			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(new mValneLixForm());
 		}
 	}
