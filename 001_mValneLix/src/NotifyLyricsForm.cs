@@ -92,6 +92,9 @@ namespace mValneLix
 		
 		public void ShowNotify(string text)
 		{
+			// Текст переносится по строкам: от своего места до кнопки закрытия и низа окна.
+			_mArtist.AutoSize = false;
+			_mArtist.Size = new Size(_mCloseButton.Left - _mArtist.Left, ClientSize.Height - _mArtist.Top);
 			_mArtist.Text = text;
 			_mFullLyrics.Visible = false;
 			Show();

@@ -158,9 +158,13 @@ namespace mValneLix.iTunes
             for (Int32 i = 0; i < processList.Length; i++)
             {
                 process = processList[i];
+                // Under Mono the name is read only now: a process that exited since the list was taken isn't the player.
+                string name;
+                try { name = process.ProcessName; }
+                catch (InvalidOperationException) { continue; }
                 // ProcessName has no ".exe" extension, so this matches the plain name "iTunes"
                 // exactly and case-sensitively.
-                if (process.ProcessName == processName)
+                if (name == processName)
                 {
                     result = true;
                     break;
