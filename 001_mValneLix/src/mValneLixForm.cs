@@ -84,6 +84,7 @@ namespace mValneLix
 				plugin.OnTrackChanged -= new EventHandler(_mCurrentPlayer_OnTrackChanged);
 				plugin.Dispose();
 			}
+			_mTrayIcon.Dispose();
 		}
 		
 		private void _mTIMHelpMenu_Click(object sender, EventArgs e)
