@@ -12,17 +12,23 @@ namespace mValneLix.Tests
         private static readonly byte[] Photo = { 0x89, 0x50, 0x4E, 0x47, 0, 1, 2, 255 };
         private readonly HttpListener _server = new HttpListener();
         private readonly string _address;
+        private readonly int _port;
+        private int _loopRequests;
 
         /// <summary>
-        /// A local site: /start sets a cookie and redirects to /final by a relative Location; /final shows the cookie it got back; /photo is a PNG.
+        /// A local site, also under the name localhost: /start sets a cookie and redirects to /final by a relative Location,
+        /// /tohost does the same to /final on localhost, /secure redirects to https; /final shows the cookie it got back;
+        /// /loop redirects to itself 150 times before it answers; /photo is a PNG.
         /// </summary>
         public HttpInteroperationTests()
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
-            _address = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            _port = ((IPEndPoint)free.LocalEndpoint).Port;
+            _address = "http://127.0.0.1:" + _port + "/";
             free.Stop();
             _server.Prefixes.Add(_address);
+            _server.Prefixes.Add("http://localhost:" + _port + "/");
             _server.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }
@@ -44,6 +50,22 @@ namespace mValneLix.Tests
                         response.StatusCode = 302;
                         response.RedirectLocation = "/final";
                         response.AppendHeader("Set-Cookie", "session=abc; Path=/");
+                        break;
+                    case "/tohost":
+                        response.StatusCode = 302;
+                        response.RedirectLocation = "http://localhost:" + _port + "/final";
+                        response.AppendHeader("Set-Cookie", "session=abc; Path=/");
+                        break;
+                    case "/secure":
+                        response.StatusCode = 302;
+                        response.RedirectLocation = context.Request.QueryString["to"];
+                        break;
+                    case "/loop":
+                        if (++_loopRequests <= 150)
+                        {
+                            response.StatusCode = 302;
+                            response.RedirectLocation = "/loop";
+                        }
                         break;
                     case "/final":
                         Cookie session = context.Request.Cookies["session"];
@@ -76,6 +98,36 @@ namespace mValneLix.Tests
 
             Assert.Equal("final page, session abc", page);
             Assert.Equal("abc", cookies.GetCookies(new Uri(_address))["session"].Value);
+        }
+
+        [Fact]
+        public void ManualRedirectToAnotherHostKeepsTheCookieForTheHostThatSetIt()
+        {
+            CookieContainer cookies;
+            string page = HttpInteroperation.RequestWithManualRedirecting(_address + "tohost", "GET", string.Empty, null, Encoding.UTF8, out cookies);
+
+            Assert.Equal("final page, session none", page);
+            Assert.Equal("abc", cookies.GetCookies(new Uri(_address))["session"].Value);
+        }
+
+        [Fact]
+        public void ManualRedirectGoesToAnHttpsLocationAndStopsOnARedirectLoop()
+        {
+            // The https address is a bare socket: it only shows what the client sends first.
+            TcpListener secure = new TcpListener(IPAddress.Loopback, 0);
+            secure.Start();
+            int firstByte = -1;
+            Thread accept = new Thread(() => { using (TcpClient client = secure.AcceptTcpClient()) firstByte = client.GetStream().ReadByte(); }) { IsBackground = true };
+            accept.Start();
+            CookieContainer cookies;
+
+            string secureUrl = "https://127.0.0.1:" + ((IPEndPoint)secure.LocalEndpoint).Port + "/final";
+            Assert.Throws<WebException>(() => HttpInteroperation.RequestWithManualRedirecting(_address + "secure?to=" + Uri.EscapeDataString(secureUrl), "GET", string.Empty, null, Encoding.UTF8, out cookies));
+            Assert.True(accept.Join(5000));
+            secure.Stop();
+            Assert.Equal(0x16, firstByte); // a TLS handshake
+
+            Assert.Throws<WebException>(() => HttpInteroperation.RequestWithManualRedirecting(_address + "loop", "GET", string.Empty, null, Encoding.UTF8, out cookies));
         }
 
         [Fact]

@@ -1,7 +1,12 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using mValneLix.Core;
 using Xunit;
@@ -68,8 +73,39 @@ namespace mValneLix.Tests
             Assert.Equal("Traditional", form.Controls["_mArtist"].Text);
             Assert.Equal("Greensleeves", form.Controls["_mSong"].Text);
             Assert.Equal("Alas, my love, you do me ...", form.Controls["_mSongTeaser"].Text);
-            Assert.NotNull(((PictureBox)form.Controls["_mArtistPhoto"]).Image);
+            Assert.True(TestPaths.WaitFor(() => ((PictureBox)form.Controls["_mArtistPhoto"]).Image != null, 5), "no photo");
             Assert.True(TestPaths.WaitFor(() => form.IsDisposed, 5), "the notification did not close");
+        }
+
+        [Fact]
+        public void NotificationShowsAtOnceWhileASlowPhotoLoads()
+        {
+            // The photo's address answers after three seconds.
+            TcpListener photoServer = new TcpListener(IPAddress.Loopback, 0);
+            photoServer.Start();
+            new Thread(() =>
+            {
+                using (TcpClient client = photoServer.AcceptTcpClient())
+                using (MemoryStream png = new MemoryStream())
+                {
+                    client.GetStream().Read(new byte[4096], 0, 4096);
+                    Thread.Sleep(3000);
+                    new Bitmap(1, 1).Save(png, ImageFormat.Png);
+                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: image/png\r\n\r\n");
+                    client.GetStream().Write(head, 0, head.Length);
+                    png.WriteTo(client.GetStream());
+                }
+            }) { IsBackground = true }.Start();
+            TrackInfo track = new TrackInfo { Artist = "Traditional", Title = "Greensleeves", ArtistPhotoURL = "http://127.0.0.1:" + ((IPEndPoint)photoServer.LocalEndpoint).Port + "/photo.png" };
+
+            using (NotifyLyricsForm form = new NotifyLyricsForm())
+            {
+                Stopwatch showing = Stopwatch.StartNew();
+                form.ShowNotify(track);
+                Assert.True(showing.ElapsedMilliseconds < 2000, "the notification waited " + showing.ElapsedMilliseconds + " ms for its photo");
+                Assert.True(TestPaths.WaitFor(() => ((PictureBox)form.Controls["_mArtistPhoto"]).Image != null, 10), "no photo");
+            }
+            photoServer.Stop();
         }
     }
 }

@@ -112,6 +112,7 @@ namespace mValneLix
             string response = string.Empty;
 
             bool stopIt = true;
+            int redirectionsLeft = 100;
             string currentUrl = url;
             CookieContainer cookieContainer = new CookieContainer();
 
@@ -146,7 +147,7 @@ namespace mValneLix
                         {
                             string originUrl = httpWebRequest.RequestUri.Authority;
                             string locationUrl = httpWebResponse.Headers["Location"];
-                            if (!locationUrl.StartsWith("http://"))
+                            if (!locationUrl.StartsWith("http://") && !locationUrl.StartsWith("https://"))
                                 currentUrl = string.Format("http://{0}{1}", originUrl, locationUrl);
                             else
                                 currentUrl = locationUrl;
@@ -161,7 +162,7 @@ namespace mValneLix
                             }
                         }
                         foreach (Cookie cookie in httpWebResponse.Cookies)
-                            cookieContainer.Add(new Uri(currentUrl), cookie);
+                            cookieContainer.Add(httpWebRequest.RequestUri, cookie);
                     }
                 }
                 else
@@ -178,7 +179,7 @@ namespace mValneLix
                             {
                                 string originUrl = httpWebRequest.RequestUri.Authority;
                                 string locationUrl = httpWebResponse.Headers["Location"];
-                                if (!locationUrl.StartsWith("http://"))
+                                if (!locationUrl.StartsWith("http://") && !locationUrl.StartsWith("https://"))
                                     currentUrl = string.Format("http://{0}{1}", originUrl, locationUrl);
                                 else
                                     currentUrl = locationUrl;
@@ -193,11 +194,13 @@ namespace mValneLix
                                 }
                             }
                             foreach (Cookie cookie in httpWebResponse.Cookies)
-                                cookieContainer.Add(new Uri(currentUrl), cookie);
+                                cookieContainer.Add(httpWebRequest.RequestUri, cookie);
                         }
                     }
                 }
-            } while (stopIt);
+            } while (stopIt && --redirectionsLeft > 0);
+            if (stopIt)
+                throw new WebException("Слишком много перенаправлений.");
             cookies = cookieContainer;
             return response;
         }

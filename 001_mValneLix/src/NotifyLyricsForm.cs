@@ -38,8 +38,8 @@ namespace mValneLix
 		
 		private void _mSetLocation()
 		{
-			int ofsSystemWidth = Screen.PrimaryScreen.WorkingArea.Width;
-			int ofsSystemHeight = Screen.PrimaryScreen.WorkingArea.Height;
+			int ofsSystemWidth = Screen.PrimaryScreen.WorkingArea.Right;
+			int ofsSystemHeight = Screen.PrimaryScreen.WorkingArea.Bottom;
 			int x = ofsSystemWidth-Width;
 			int y = ofsSystemHeight-Height;
 			SetDesktopLocation(x, y);
@@ -250,7 +250,7 @@ namespace mValneLix
 			this._mArtistPhoto.Size = new System.Drawing.Size(85, 85);
 			this._mArtistPhoto.TabIndex = 1;
 			this._mArtistPhoto.TabStop = false;
-			this._mArtistPhoto.WaitOnLoad = true;
+			this._mArtistPhoto.WaitOnLoad = false;
 			this._mArtistPhoto.Click += new System.EventHandler(this._mSongTeaser_Click);
 			//
 			// NotifyLyricsForm

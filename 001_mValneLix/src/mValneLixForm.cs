@@ -16,6 +16,7 @@ namespace mValneLix
 	{
 		private System.Windows.Forms.ContextMenuStrip _mTrayIconMenu;
 		private System.Windows.Forms.ToolStripMenuItem _mTIMHelpMenu;
+		private System.Windows.Forms.ToolStripMenuItem _mTIMExitMenu;
 		private System.Windows.Forms.ToolStripMenuItem _mTIMSettingsMenu;
 		private System.Windows.Forms.ToolStripSeparator _mTIMSeparator2;
 		private System.Windows.Forms.ToolStripMenuItem _mTIMArtistAtValnelixMenu;
@@ -196,6 +197,7 @@ namespace mValneLix
 			this._mTIMAuthorSiteMenu = new System.Windows.Forms.ToolStripMenuItem();
 			this._mTIMSeparator3 = new System.Windows.Forms.ToolStripSeparator();
 			this._mTIMHelpMenu = new System.Windows.Forms.ToolStripMenuItem();
+			this._mTIMExitMenu = new System.Windows.Forms.ToolStripMenuItem();
 			this._mTrayIcon = new System.Windows.Forms.NotifyIcon(_mComponents);
 			this._mTrayIconMenu.SuspendLayout();
 			this.SuspendLayout();
@@ -204,7 +206,7 @@ namespace mValneLix
 			// 
 			this._mTrayIconMenu.Font = new Font("Segoe UI", 9F);
 			this._mTrayIconMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-			this._mTIMArtistAtValnelixMenu,this._mTIMSeparator2,this._mTIMSettingsMenu,this._mTIMAuthorSiteMenu,this._mTIMSeparator3,this._mTIMHelpMenu});
+			this._mTIMArtistAtValnelixMenu,this._mTIMSeparator2,this._mTIMSettingsMenu,this._mTIMAuthorSiteMenu,this._mTIMSeparator3,this._mTIMHelpMenu,this._mTIMExitMenu});
 			this._mTrayIconMenu.Name = "_mTrayIconMenu";
 			this._mTrayIconMenu.Size = new System.Drawing.Size(209, 126);
 			// 
@@ -247,7 +249,14 @@ namespace mValneLix
 			this._mTIMHelpMenu.Name = "_mTIMHelpMenu";
 			this._mTIMHelpMenu.Size = new System.Drawing.Size(208, 22);
 			this._mTIMHelpMenu.Text = "Открыть помощь";
-			this._mTIMHelpMenu.Click += new System.EventHandler(this._mTIMExitMenu_Click);
+			this._mTIMHelpMenu.Click += new System.EventHandler(this._mTIMHelpMenu_Click);
+			// 
+			// _mTIMExitMenu
+			// 
+			this._mTIMExitMenu.Name = "_mTIMExitMenu";
+			this._mTIMExitMenu.Size = new System.Drawing.Size(208, 22);
+			this._mTIMExitMenu.Text = "Выход";
+			this._mTIMExitMenu.Click += new System.EventHandler(this._mTIMExitMenu_Click);
 			// 
 			// _mTrayIcon
 			// 

@@ -113,14 +113,13 @@ namespace mValneLix.iTunes
                 // re-selected with the same artist and title raises no change event.
                 if (artist != iTunesPreviousArtist || title != iTunesPreviousTitle)
                 {
-                    // Clear runs before filling so a FileName from a previous file track does not
-                    // stay on a track that is not a file.
-                    Track.Clear();
+                    // A new TrackInfo is filled, so a FileName from a previous file track does not
+                    // stay on a track that is not a file, and a handler keeps the track it was given.
+                    Track = new TrackInfo();
 
                     Track.Artist = artist;
                     Track.Title = title;
-                    // Only file tracks carry a Location, so for any other kind FileName stays as
-                    // Clear left it.
+                    // Only file tracks carry a Location, so for any other kind FileName stays empty.
                     if (track.Kind == ITTrackKind.ITTrackKindFile)
                     {
                         iTunesLib.IITFileOrCDTrack fileTrack = (iTunesLib.IITFileOrCDTrack)track;

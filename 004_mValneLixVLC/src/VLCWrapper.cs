@@ -25,7 +25,7 @@ namespace mValneLix.VLC
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
 
                 request.Method = httpMethod;
-                request.UserAgent = "User-Agent: Mozilla/5.0 (Windows; U; Windows NT 6.1; ru; rv:1.9.2.13) Gecko/20101203 Firefox/3.6.13";
+                request.UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 6.1; ru; rv:1.9.2.13) Gecko/20101203 Firefox/3.6.13";
                 if (!string.IsNullOrEmpty(contentType)) request.ContentType = contentType;
                 request.KeepAlive = true;
                 request.ProtocolVersion = new Version("1.1");

@@ -120,9 +120,8 @@ namespace mValneLix.VLC
                 // stays unreported.
                 if (tempArtist != vlcPreviousArtist || tempTitle != vlcPreviousTitle)
                 {
-                    // The same TrackInfo instance is reused and handed to handlers, so they see it
-                    // overwritten on the next change.
-                    Track.Clear();
+                    // Each change hands handlers a new TrackInfo, so the one they keep stays as given.
+                    Track = new TrackInfo();
                     Track.Artist = tempArtist;
                     Track.Title = tempTitle;
                     Track.FileName = tempFileName;

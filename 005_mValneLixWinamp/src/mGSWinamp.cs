@@ -73,10 +73,9 @@ namespace mValneLix.Winamp
                     // raises the event.
                     if ((artist != winampPreviousArtist) || (song != winampPreviousTitle))
                     {
-                        // The same TrackInfo instance is reused, so it is cleared first to drop
-                        // fields left over from the last song. Handlers holding it will see later
-                        // changes.
-                        Track.Clear();
+                        // Each change hands handlers a new TrackInfo, so no field is left over from
+                        // the last song and the one they keep stays as given.
+                        Track = new TrackInfo();
                         Track.Artist = artist;
                         Track.Title = song;
                         Track.FileName = WinampLib.GetCurrentFileName();
