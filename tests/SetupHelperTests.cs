@@ -19,7 +19,7 @@ namespace mValneLix.Tests
             File.WriteAllLines(vlcrc, new[] { "[core]", line, "#volume=256" });
 
             // As its users run it: under Mono, with its application data in $XDG_CONFIG_HOME.
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(TestPaths.Root, "006_SetupHelper", "bin", TestPaths.Configuration, "net48", "SetupHelper.exe") + "\"");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(TestPaths.Root, "SetupHelper", "bin", TestPaths.Configuration, "net48", "SetupHelper.exe") + "\"");
             start.UseShellExecute = false;
             start.WorkingDirectory = work;
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = appData;

@@ -18,7 +18,7 @@ namespace mValneLix.Tests
     {
         public static readonly string Configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", ".."));
-        public static readonly string Plugins = Path.Combine(Root, "001_mValneLix", "bin", Configuration, "net48", "Plugins");
+        public static readonly string Plugins = Path.Combine(Root, "mValneLix", "bin", Configuration, "net48", "Plugins");
 
         public static string NewFolder()
         {
