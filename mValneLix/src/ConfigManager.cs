@@ -44,7 +44,7 @@ namespace mValneLix
 
             try
             {
-                string configProgramPath = string.Format("{0}" + "{1}", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "\\mValneLixConfig.xml");
+                string configProgramPath = string.Format("{0}{1}", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "\\mValneLixConfig.xml");
                 string configPath = string.Empty;
                 if (!string.IsNullOrEmpty(configProgramPath))
                     configPath = configProgramPath;
@@ -82,9 +82,9 @@ namespace mValneLix
         {
             try
             {
-                string configProgramPath = string.Format("{0}" + "{1}", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "\\mValneLixConfig.xml");
+                string configProgramPath = string.Format("{0}{1}", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "\\mValneLixConfig.xml");
 
-                int birthTime = value * 1000;
+                int balloonShowTime = value * 1000;
 
                 string configPath = string.Empty;
                 if (!string.IsNullOrEmpty(configProgramPath))
@@ -103,7 +103,7 @@ namespace mValneLix
                     {
                         XmlAttribute valueAttribute = balloonShowTimeNode.Attributes["Value"];
                         if (valueAttribute != null)
-                            valueAttribute.Value = birthTime.ToString();
+                            valueAttribute.Value = balloonShowTime.ToString();
                     }
                     xmlDocument.Save(configPath);
                 }
@@ -123,7 +123,7 @@ namespace mValneLix
             bool result = true;
             try
             {
-                string configProgramPath = string.Format("{0}" + "{1}", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "\\mValneLixConfig.xml");
+                string configProgramPath = string.Format("{0}{1}", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "\\mValneLixConfig.xml");
 
                 string configPath = string.Empty;
                 if (!string.IsNullOrEmpty(configProgramPath))
@@ -136,11 +136,11 @@ namespace mValneLix
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.Load(configPath);
 
-                    XmlNode balloonShowTimeNode = xmlDocument.SelectSingleNode("mValneLixConfig/Notifies/EnableNotify");
+                    XmlNode enableNotifyNode = xmlDocument.SelectSingleNode("mValneLixConfig/Notifies/EnableNotify");
 
-                    if (balloonShowTimeNode != null)
+                    if (enableNotifyNode != null)
                     {
-                        XmlAttribute valueAttribute = balloonShowTimeNode.Attributes["Value"];
+                        XmlAttribute valueAttribute = enableNotifyNode.Attributes["Value"];
                         if (valueAttribute != null)
                         {
                             if (valueAttribute.Value != "True")
@@ -165,7 +165,7 @@ namespace mValneLix
         {
             try
             {
-                string configProgramPath = string.Format("{0}" + "{1}", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "\\mValneLixConfig.xml");
+                string configProgramPath = string.Format("{0}{1}", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "\\mValneLixConfig.xml");
 
                 string configPath = string.Empty;
                 if (!string.IsNullOrEmpty(configProgramPath))
@@ -178,11 +178,11 @@ namespace mValneLix
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.Load(configPath);
 
-                    XmlNode balloonShowTimeNode = xmlDocument.SelectSingleNode("mValneLixConfig/Notifies/EnableNotify");
+                    XmlNode enableNotifyNode = xmlDocument.SelectSingleNode("mValneLixConfig/Notifies/EnableNotify");
 
-                    if (balloonShowTimeNode != null)
+                    if (enableNotifyNode != null)
                     {
-                        XmlAttribute valueAttribute = balloonShowTimeNode.Attributes["Value"];
+                        XmlAttribute valueAttribute = enableNotifyNode.Attributes["Value"];
 
                         if (valueAttribute != null)
                         {
