@@ -38,10 +38,10 @@ namespace mValneLix
 		
 		private void _mSetLocation()
 		{
-			int ofsSystemWidth = Screen.PrimaryScreen.WorkingArea.Right;
-			int ofsSystemHeight = Screen.PrimaryScreen.WorkingArea.Bottom;
-			int x = ofsSystemWidth-Width;
-			int y = ofsSystemHeight-Height;
+			int workingAreaRight = Screen.PrimaryScreen.WorkingArea.Right;
+			int workingAreaBottom = Screen.PrimaryScreen.WorkingArea.Bottom;
+			int x = workingAreaRight-Width;
+			int y = workingAreaBottom-Height;
 			SetDesktopLocation(x, y);
 		}
 		
@@ -65,14 +65,14 @@ namespace mValneLix
 				info.LyricsTeaser = info.LyricsTeaser.Replace("... ", string.Empty);
 				info.LyricsTeaser = info.LyricsTeaser.Replace("...\n", string.Empty);
 				System.Text.StringBuilder sb = new System.Text.StringBuilder();
-				string[] arr = info.LyricsTeaser.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+				string[] words = info.LyricsTeaser.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
 				
 				int i = 0, count = 6;
-				if (arr.Length<count)
-					count = arr.Length;
+				if (words.Length<count)
+					count = words.Length;
 				
 				while (i<count) {
-					sb.AppendFormat("{0} ", arr[i]);
+					sb.AppendFormat("{0} ", words[i]);
 					i++;
 				}
 				
