@@ -31,27 +31,27 @@ namespace mValneLix
                 {
                     string apiServiceUrl = "http://valnelix.net/api/Service.ashx";
 
-                    StringBuilder tempSb = new StringBuilder();
+                    StringBuilder hashSourceSb = new StringBuilder();
                     StringBuilder paramsSb = new StringBuilder();
 
                     if (string.IsNullOrEmpty(trackInfo.Artist))
                         trackInfo.Artist = "UnknownArtist";
                     paramsSb.AppendFormat("{0}={1}", "artist", ValnelixNetSeeker.Encode(trackInfo.Artist));
-                    tempSb.Append(trackInfo.Artist);
+                    hashSourceSb.Append(trackInfo.Artist);
 
                     if (string.IsNullOrEmpty(trackInfo.Title))
                         trackInfo.Title = "UnknownTitle";
                     paramsSb.AppendFormat("&{0}={1}", "title", ValnelixNetSeeker.Encode(trackInfo.Title));
-                    tempSb.Append(trackInfo.Title);
+                    hashSourceSb.Append(trackInfo.Title);
 
                     if (string.IsNullOrEmpty(trackInfo.FileName))
                         trackInfo.FileName = "UnknownFileName";
                     paramsSb.AppendFormat("&{0}={1}", "filename", ValnelixNetSeeker.Encode(trackInfo.FileName));
-                    tempSb.Append(trackInfo.FileName);
+                    hashSourceSb.Append(trackInfo.FileName);
 
-                    tempSb.Append(_secretString);
+                    hashSourceSb.Append(_secretString);
 
-                    string hashString = ValnelixNetSeeker.Sha1Hash(tempSb.ToString());
+                    string hashString = ValnelixNetSeeker.Sha1Hash(hashSourceSb.ToString());
 
                     paramsSb.AppendFormat("&requestHash={0}", ValnelixNetSeeker.Encode(hashString));
 
