@@ -111,7 +111,7 @@ namespace mValneLix
 
             string response = string.Empty;
 
-            bool stopIt = true;
+            bool followRedirect = true;
             int redirectionsLeft = 100;
             string currentUrl = url;
             CookieContainer cookieContainer = new CookieContainer();
@@ -145,16 +145,16 @@ namespace mValneLix
 
                         if (httpWebResponse.StatusCode == HttpStatusCode.MovedPermanently || httpWebResponse.StatusCode == HttpStatusCode.Found)
                         {
-                            string originUrl = httpWebRequest.RequestUri.Authority;
+                            string originAuthority = httpWebRequest.RequestUri.Authority;
                             string locationUrl = httpWebResponse.Headers["Location"];
                             if (!locationUrl.StartsWith("http://") && !locationUrl.StartsWith("https://"))
-                                currentUrl = string.Format("http://{0}{1}", originUrl, locationUrl);
+                                currentUrl = string.Format("http://{0}{1}", originAuthority, locationUrl);
                             else
                                 currentUrl = locationUrl;
                         }
                         else
                         {
-                            stopIt = false;
+                            followRedirect = false;
                             using (Stream responseStream = httpWebResponse.GetResponseStream())
                             {
                                 using (StreamReader sr = new StreamReader(responseStream, encoding))
@@ -177,16 +177,16 @@ namespace mValneLix
 
                             if (httpWebResponse.StatusCode == HttpStatusCode.MovedPermanently || httpWebResponse.StatusCode == HttpStatusCode.Found)
                             {
-                                string originUrl = httpWebRequest.RequestUri.Authority;
+                                string originAuthority = httpWebRequest.RequestUri.Authority;
                                 string locationUrl = httpWebResponse.Headers["Location"];
                                 if (!locationUrl.StartsWith("http://") && !locationUrl.StartsWith("https://"))
-                                    currentUrl = string.Format("http://{0}{1}", originUrl, locationUrl);
+                                    currentUrl = string.Format("http://{0}{1}", originAuthority, locationUrl);
                                 else
                                     currentUrl = locationUrl;
                             }
                             else
                             {
-                                stopIt = false;
+                                followRedirect = false;
                                 using (Stream responseStream = httpWebResponse.GetResponseStream())
                                 {
                                     using (StreamReader sr = new StreamReader(responseStream, encoding))
@@ -198,8 +198,8 @@ namespace mValneLix
                         }
                     }
                 }
-            } while (stopIt && --redirectionsLeft > 0);
-            if (stopIt)
+            } while (followRedirect && --redirectionsLeft > 0);
+            if (followRedirect)
                 throw new WebException("Слишком много перенаправлений.");
             cookies = cookieContainer;
             return response;
@@ -339,13 +339,12 @@ namespace mValneLix
             Type cookieContainerType = typeof(CookieContainer);
             Hashtable table = (Hashtable)cookieContainerType.InvokeMember("m_domainTable", BindingFlags.NonPublic | BindingFlags.GetField | BindingFlags.Instance, null, cookieContainer, new object[] { });
             ArrayList keys = new ArrayList(table.Keys);
-            foreach (string keyObj in keys)
+            foreach (string key in keys)
             {
-                string key = (string)keyObj;
                 if (key[0] == '.')
                 {
                     string newKey = key.Remove(0, 1);
-                    table[newKey] = table[keyObj];
+                    table[newKey] = table[key];
                 }
             }
         }
