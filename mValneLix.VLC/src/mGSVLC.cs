@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Timers;
 using System.Windows.Forms;
 using System.IO;
@@ -65,7 +64,7 @@ namespace mValneLix.VLC
             _updateTimer.Start();
             // Set after Start, so a tick firing before this line can run on a thread-pool thread
             // instead of through syncObject.
-            _updateTimer.SynchronizingObject = syncObject as ISynchronizeInvoke;
+            _updateTimer.SynchronizingObject = syncObject;
         }
 
         public bool IsPlaying()
@@ -98,33 +97,33 @@ namespace mValneLix.VLC
             {
                 // Artist and title are the two sides of " - " in the part before '|', so a hyphen
                 // inside a name stays: "A-ha - Take On Me" gives artist "A-ha".
-                string[] tempStr = response.Split('|')[0].Split(new string[] { " - " }, StringSplitOptions.RemoveEmptyEntries);
+                string[] songDetails = response.Split('|')[0].Split(new string[] { " - " }, StringSplitOptions.RemoveEmptyEntries);
                 // The file part is whatever follows the first '|'; text after a second '|' is
                 // dropped.
-                string[] tempParts = response.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] pageParts = response.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
                 // Replies without both separators are ignored, keeping the previous track and
                 // raising no event.
-                if (tempStr.Length < 2 || tempParts.Length < 2) return;
+                if (songDetails.Length < 2 || pageParts.Length < 2) return;
 
-                string tempArtist = tempStr[0].Trim();
-                string tempTitle = tempStr[1].Trim();
-                string tempFileName = tempParts[1].Trim();
+                string artist = songDetails[0].Trim();
+                string title = songDetails[1].Trim();
+                string fileName = pageParts[1].Trim();
 
-                tempFileName = HttpUtility.UrlDecode(tempFileName);
-                tempFileName = tempFileName.Replace("file:///", string.Empty);
-                tempFileName = tempFileName.Replace("/", "\\");
-                tempFileName = Path.GetFileName(tempFileName);
+                fileName = HttpUtility.UrlDecode(fileName);
+                fileName = fileName.Replace("file:///", string.Empty);
+                fileName = fileName.Replace("/", "\\");
+                fileName = Path.GetFileName(fileName);
 
                 // Only an artist or title change raises the event; a new file with the same tags
                 // stays unreported.
-                if (tempArtist != vlcPreviousArtist || tempTitle != vlcPreviousTitle)
+                if (artist != vlcPreviousArtist || title != vlcPreviousTitle)
                 {
                     // Each change hands handlers a new TrackInfo, so the one they keep stays as given.
                     Track = new TrackInfo();
-                    Track.Artist = tempArtist;
-                    Track.Title = tempTitle;
-                    Track.FileName = tempFileName;
+                    Track.Artist = artist;
+                    Track.Title = title;
+                    Track.FileName = fileName;
                     Track.Player = Name;
 
                     vlcPreviousArtist = Track.Artist;
