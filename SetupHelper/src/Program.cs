@@ -32,8 +32,8 @@ namespace SetupHelper
 
         static void EnableHttpInterface()
         {
-            var AppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            var rcFile = Path.Combine(AppDataPath, @"vlc\vlcrc");
+            var appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            var rcFile = Path.Combine(appDataPath, @"vlc\vlcrc");
             
             if (File.Exists(rcFile))
             {
